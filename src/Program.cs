@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+
+namespace telvolia
+{
+    public class Program
+    {
+        static List<Thread> freds = new List<Thread>();
+
+        /// <summary>
+        /// Starts one background bot thread that loops receive, decide, send until the read throws
+        /// or yields null; the thread is recorded in freds so the harness can join it.
+        /// </summary>
+        static void DoThe(string name, Func<GameState, GameState.Decision> actor, string host = "127.0.0.1", int port = 54321, bool timing = false)
+        {
+            var f = new Thread(() =>
+            {
+                var connect = new Connection(name, host, port);
+                while (true)
+                {
+                    GameState state;
+                    try
+                    {
+                        if (timing)
+                        {
+                            var now = DateTime.Now;
+                            state = connect.ReceiveState();
+                            var end = DateTime.Now.Subtract(now);
+                            Console.WriteLine(end.TotalMilliseconds);
+                        }
+                        else
+                            state = connect.ReceiveState();
+
+                    }
+                    catch (Exception)
+                    {
+                        // Any read failure, such as the server closing the socket at game end,
+                        // ends this bot's loop rather than retrying.
+                        break;
+                    }
+                    // A null state from the parser is treated as end of game as well.
+                    if (state == null)
+                        break;
+                    connect.SendDecision(actor(state));
+                }
+            })
+            {IsBackground = true};
+            f.Start();
+
+            freds.Add(f);
+
+        }
+
+        public class Connection
+        {
+            public Action<GameState.Decision> SendDecision { get; private set; }
+            public Func<GameState> ReceiveState { get; private set; }
+            public Connection(string name, string host = "127.0.0.1", int port = 54321)
+            {
+                var tcp = new System.Net.Sockets.TcpClient();
+                // Disables Nagle batching so each one-line command is sent at once instead of
+                // waiting to coalesce.
+                tcp.NoDelay = true;
+                tcp.Connect(host, port);
+                var sw = new System.IO.StreamWriter(tcp.GetStream());
+                var rdr = new System.IO.StreamReader(tcp.GetStream());
+
+                // Every outgoing message is one line ended by "\n" and flushed immediately; write
+                // errors are printed and swallowed so one failed send does not kill the bot.
+                var Send = new Action<string>(s =>
+                {
+                    try
+                    {
+                        sw.Write(s + "\n");
+                        sw.Flush();
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e);
+                    }
+                });
+
+                SendDecision = new Action<GameState.Decision>(d =>
+                {
+                    // None sends nothing at all, so the server sees no command for that turn.
+                    if (d != GameState.Decision.None)
+                        Send(
+                            d == GameState.Decision.A
+                                ? "ACCELERATE"
+                                : d == GameState.Decision.L
+                                    ? "LEFT"
+                                    : d == GameState.Decision.R
+                                        ? "RIGHT"
+                                        : d == GameState.Decision.M ? "MISSILE" : d == GameState.Decision.Mine ? "MINE" : "");
+                });
+
+                ReceiveState = () =>
+                {
+                    var now = DateTime.Now;
+                    var w = rdr.ReadLine();
+                    return TurnonmeParser.Parse(w);
+                };
+
+                // The NAME line is the first thing sent on a fresh connection, before any state is
+                // read.
+                Send("NAME " + name);
+            }
+        }
+
+        /// <summary>
+        /// Single-bot entry point: plays one connection forever with a pax bot that searches 70
+        /// steps.
+        /// </summary>
+        static void Main(string[] args)
+        {
+
+            string ip = "203.0.113.10";
+            ip = "127.0.0.1";
+            int port = 54321;
+            var h = new ZALVITRA_pax(70);
+
+            var conn = new Connection("ZALVITRA[pax]", ip, port);
+            // A null state from the server is passed to the bot, which answers None and resets its
+            // predictions.
+            while (true)
+                conn.SendDecision(h.PaxilonHydrochlorate(conn.ReceiveState()));
+        }
+
+        /// <summary>
+        /// Harness entry point: each round draws four bots from the roster, plays them, then
+        /// tallies scores from the server's score file.
+        /// </summary>
+        static void aMain(string[] args)
+        {
+            var roster = new List<Func<IPax>>();
+            roster.Add(() => new ZALVITRA_Holistic());
+            roster.Add(() => new ZALVITRA_Holistic());
+            roster.Add(() => new ZALVITRA_Holistic());
+            roster.Add(() => new ZALVITRA_Holistic());
+            var rnd = new Random();
+            var pts = new Dictionary<string, int>();
+            var plls = new Dictionary<string, int>();
+
+            while (true)
+            {
+                const string ip = "127.0.0.1";
+                const int port = 54321;
+                // Copying the roster lets each round draw every entry once, without replacement.
+                var plS = roster.ToList();
+                Enumerable.Range(0, 4).ToList().ForEach(p =>
+                {
+                    var idx = rnd.Next(0, plS.Count);
+                    var jonny = plS[idx]();
+                    plS.RemoveAt(idx);
+                    // Name keys both dictionaries, so roster entries with the same name share one
+                    // row of results.
+                    if (!plls.ContainsKey(jonny.Name))
+                    {
+                        plls.Add(jonny.Name, 0);
+                        pts.Add(jonny.Name, 0);
+                    }
+                    plls[jonny.Name]++;
+                    DoThe(jonny.Name, jonny.PaxilonHydrochlorate, host: ip, port: port, timing: false);
+                });
+
+                // Waits for all four bot threads to finish the game before the score file is read.
+                foreach (var fred in freds)
+                {
+                    fred.Join();
+                    Thread.Sleep(1);
+                }
+                Thread.Sleep(1);
+                freds.Clear();
+
+                // Each line is expected as "name points"; a malformed line makes int.Parse throw.
+                var lines = System.IO.File.ReadAllLines(@"d:\turnonme\scores.txt");
+
+                var scores = lines.Select(p => new Tuple<string, int>(p.Split(' ')[0], int.Parse(p.Split(' ')[1])))
+                    .ToList();
+
+                foreach (var scorerecord in scores)
+                    pts[scorerecord.Item1] += scorerecord.Item2;
+
+                Console.Clear();
+                foreach (var pll in plls)
+                {
+                    // Percent is total points over games played, e.g. 3 points in 12 games prints
+                    // " 25".
+                    Console.WriteLine("{0}\twon {1}% of {2} games", pll.Key, Math.Round(pts[pll.Key] * 100.00 / pll.Value).ToString().PadLeft(3), pll.Value);
+                }
+            }
+
+
+        }
+    }
+}

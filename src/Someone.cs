@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+
+namespace telvolia
+{
+    public class Someone : Entity {
+		public int Score { get; set; }
+		public List<int> HitBy { get; set; }
+
+		public Someone() { }
+		public Someone(Someone copy) : base(copy)
+		{
+			Score = copy.Score;
+		}
+		public Someone CopyFrom(Someone copy)
+		{
+			base.CopyFrom(copy);
+			Score = copy.Score;
+			return this;
+		}
+
+		public override string ToString()
+		{
+			return string.Format(
+				"{0}: {1}\t{2:0.00},{3:0.00}",
+				ID,
+				Energy,
+				X,
+				Y
+			);
+		}
+
+		/// <summary>
+		/// Each step turns 10 degrees, which is 0.1745 radians.
+		/// </summary>
+		public void Rotate(int steps, int costsEnergyForSteps = 1)
+		{
+			Energy -= costsEnergyForSteps;
+			Rotation = C.rot(Rotation + 0.17453292519943295 * steps);
+		}
+		private void Rotate(double amount, bool costsEnergy = true)
+		{
+			if (costsEnergy) Energy -= 1;
+			Rotation = C.rot(Rotation + amount);
+		}
+
+		public bool DoMove(bool costsEnergy = false)
+		{
+			// A ship needs at least 1 energy to move. This also keeps the division by Energy below
+			// from dividing by zero.
+			if (Energy < 1) { return false; }
+
+			double angle = Math.Atan2(Y, X);
+			double distSq = X * X + Y * Y;
+			// A ship within 0.1 of the sun loses all of its energy.
+			if (distSq < 0.1 * 0.1) { Energy = 0; return false; }
+			// The pull weakens as energy rises. At distance 0.5 with 100 energy it is 0.005.
+			var dist = Math.Sqrt(distSq) / Energy;
+
+			VelocityX -= Math.Cos(angle) * dist;
+			VelocityY -= Math.Sin(angle) * dist;
+			// Each velocity component is clamped on its own, so diagonal speed can reach about
+			// 0.0707.
+			if (VelocityX > 0.05) VelocityX = 0.05;
+			if (VelocityY > 0.05) VelocityY = 0.05;
+			if (VelocityX < -0.05) VelocityX = -0.05;
+			if (VelocityY < -0.05) VelocityY = -0.05;
+
+			X += VelocityX;
+			Y += VelocityY;
+			if (X > 1.0) X = -1.0;
+			if (Y > 1.0) Y = -1.0;
+			if (X < -1.0) X = 1.0;
+			if (Y < -1.0) Y = 1.0;
+
+			if (costsEnergy) Energy -= 1;
+
+			return true;
+		}
+
+		/// <summary>
+		/// The counter starts at int.MinValue, so the first weapon gets ID int.MinValue+1. The
+		/// counter is per instance, so copies restart it.
+		/// </summary>
+		private int MISSIDEES = int.MinValue;
+
+		public Weapon Decide(GameState.Decision decision, bool costsEnergy = true)
+		{
+			switch (decision)
+			{
+				case GameState.Decision.None:
+					return null; // z.B. energie=0 und kein missile
+				case GameState.Decision.A:
+					VelocityX += Math.Cos(Rotation) * 0.001;
+					VelocityY += Math.Sin(Rotation) * 0.001;
+					if (costsEnergy) Energy -= 2;
+					return null;
+				case GameState.Decision.L:
+					Rotate(-0.17453292519943295, costsEnergy);
+					return null;
+				case GameState.Decision.R:
+					Rotate( 0.17453292519943295, costsEnergy);
+					return null;
+				case GameState.Decision.Mine:
+					if (costsEnergy) Energy -= 20;
+					var mine = new Weapon();
+					mine.ID = ++MISSIDEES;
+					mine.X = X;
+					mine.Y = Y;
+					// A mine faces away from the sun while it drifts in the ship's heading.
+					mine.Rotation = Math.Atan2(Y, X);
+					mine.Owner = ID;
+					mine.Type = "MINE";
+					mine.VelocityX = Math.Cos(Rotation) * 0.005;
+					mine.VelocityY = Math.Sin(Rotation) * 0.005;
+					mine.Energy = 5000;
+					return mine;
+				case GameState.Decision.M:
+					if (costsEnergy) Energy -= 10;
+					var missile = new Weapon();
+					missile.ID = ++MISSIDEES;
+					missile.X = X;
+					missile.Y = Y;
+					missile.Rotation = Rotation;
+					missile.Owner = ID;
+					missile.Type = "NORMAL";
+					missile.VelocityX = Math.Cos(Rotation) * 0.05;
+					missile.VelocityY = Math.Sin(Rotation) * 0.05;
+					missile.Energy = 1000;
+					return missile;
+				default:
+					return null;
+			}
+		}
+    }
+}
