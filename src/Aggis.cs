@@ -30,7 +30,7 @@ namespace telvolia
 			GameState.Decision committing = GameState.Decision.None;
 			int maxScoreFutIndex = -1;
 
-			Someone you;
+			Player you;
 			// The test moves the real ship object, so the simulations below start from its state
 			// after one step.
 			if (!(you = gamestate.You).DoMove()) return GameState.Decision.None;
@@ -74,10 +74,10 @@ namespace telvolia
 			{
 				if (open.Count > 0)
 				{
-					var missileClones = new LinkedList<Weapon>();
+					var missileClones = new LinkedList<Missile>();
 
 					// Works on a copy so that every sequence starts from the same ship state.
-					Someone me = new Someone(you);
+					Player me = new Player(you);
 					me.HitBy = new List<int>();
 					// Takes fresh copies of the forecast pointer arrays, because the loop below
 					// advances or nulls the entries.
@@ -179,11 +179,11 @@ namespace telvolia
 			} while (true);
 			return committing;
 		}
-			class Future
+			internal class Future
 			{
 				public int PredictionSteps { get; private set; }
-				public Dictionary<int, LinkedList<Weapon>> Booomms { get; set; }
-				public Dictionary<int, LinkedList<Someone>> Suckers { get; set; }
+				public Dictionary<int, LinkedList<Missile>> Booomms { get; set; }
+				public Dictionary<int, LinkedList<Player>> Suckers { get; set; }
 				public int Time { get; private set; }
 
 				/// <summary>
@@ -197,12 +197,12 @@ namespace telvolia
 				)
 				{
 					PredictionSteps = predictionSteps;
-					Booomms = state.Missiles.ToDictionary(p => p.ID, p => new LinkedList<Weapon>(new[] { p }));
-					Suckers = state.All.ToDictionary(p => p.ID, p => new LinkedList<Someone>(new[] { p }));
+					Booomms = state.Missiles.ToDictionary(p => p.ID, p => new LinkedList<Missile>(new[] { p }));
+					Suckers = state.All.ToDictionary(p => p.ID, p => new LinkedList<Player>(new[] { p }));
 
 					int youID = state.YouID;
 
-					var missiles = state.Missiles.Select(p => new LinkedList<Weapon>(new[] { p }).First).ToList();
+					var missiles = state.Missiles.Select(p => new LinkedList<Missile>(new[] { p }).First).ToList();
 					var sukers = Suckers.Select(q => q.Value.First).ToArray();
 					var commit = commis == null ? null : commis.First;
 					for (int i = 0; i < PredictionSteps; i++)
@@ -214,7 +214,7 @@ namespace telvolia
 							if (missile.Value == null) continue;
 							if (missile.Next == null)
 							{
-								var fut = new Weapon(missile.Value);
+								var fut = new Missile(missile.Value);
 								// A null node marks a missile that fell into the sun. Later steps
 								// skip it.
 								missile.List.AddLast(fut.DoMove() ? fut : null);
@@ -250,7 +250,7 @@ namespace telvolia
 							if (guy.Value == null) continue;
 							if (guy.Next == null)
 							{
-								var fut = new Someone(guy.Value);
+								var fut = new Player(guy.Value);
 								Suckers[fut.ID].AddLast(fut.DoMove(true) ? fut : null);
 							}
 							var future = guy.Next.Value;
@@ -261,7 +261,7 @@ namespace telvolia
 									if (commit != null)
 									{
 										var fire = future.Decide(commit.Value);
-										if (fire != null) missiles.Add(new LinkedList<Weapon>(new[] { fire }).First);
+										if (fire != null) missiles.Add(new LinkedList<Missile>(new[] { fire }).First);
 										commit = commit.Next;
 									}
 								}

@@ -86,6 +86,16 @@ namespace telvolia
             public Dictionary<int, LinkedList<Missile>> Missiles { get; set; }
             public Dictionary<int, LinkedList<Player>> All { get; set; }
             public int Time { get; private set; }
+            /// <summary>
+            /// Takes the forecast of Aggis.Future built with the same three arguments.
+            /// </summary>
+            public PredictiveGameState(GameState state, int predictionSteps, LinkedList<GameState.Decision> plan)
+            {
+                var future = new Aggis.Future(state, predictionSteps, plan);
+                PredictionSteps = future.PredictionSteps;
+                Missiles = future.Booomms;
+                All = future.Suckers;
+            }
             public int _(int t) { return (Time + t) % PredictionSteps; }
         }
         
