@@ -202,7 +202,7 @@ namespace telvolia
 
 					int youID = state.YouID;
 
-					var missiles = state.Missiles.Select(p => new LinkedList<Missile>(new[] { p }).First).ToList();
+					var missiles = Booomms.Select(q => q.Value.First).ToList();
 					var sukers = Suckers.Select(q => q.Value.First).ToArray();
 					var commit = commis == null ? null : commis.First;
 					for (int i = 0; i < PredictionSteps; i++)
