@@ -162,9 +162,7 @@ namespace telvolia
 
             for (int i = All.Count - 1; i >= 0; i--)
             {
-                // This indexes Others with a position taken from All; the two lists line up only
-                // while the list sizes allow it.
-                var Other = Others[i];
+                var Other = All[i];
                 if (Other.Energy < 1)
                 {
                     All.RemoveAt(i);
