@@ -160,7 +160,7 @@ namespace telvolia
                         if (hit != null)
                             return i == 0
                                 ? GameState.Decision.M
-                                : ((i % 2 == 0) ? GameState.Decision.R : GameState.Decision.L);
+                                : ((i % 2 == 0) ? GameState.Decision.L : GameState.Decision.R);
                     }
                 }
                 // Even steps rotate and move the ship copy; odd steps rotate it back by -step.
