@@ -115,6 +115,11 @@ namespace telvolia
         /// </summary>
         static void Main(string[] args)
         {
+            if (args.Length == 1 && args[0] == "harness")
+            {
+                aMain(args);
+                return;
+            }
 
             string ip = "203.0.113.10";
             ip = "127.0.0.1";
@@ -139,6 +144,15 @@ namespace telvolia
             roster.Add(() => new ZALVITRA_Holistic());
             roster.Add(() => new ZALVITRA_Holistic());
             roster.Add(() => new ZALVITRA_Holistic());
+            roster.Add(() => new ZALVITRA_pax(70));
+            roster.Add(() => new ZALVITRA_paxx(70));
+            roster.Add(() => new ZALVITRA_Pred());
+            roster.Add(() => new ZALVITRA_Hydro());
+            roster.Add(() => new ZALVITRA_Idgaf());
+            roster.Add(() => new ZALVITRA_foo());
+            roster.Add(() => new ZALVITRA_igor());
+            roster.Add(() => new ZALVITRA_zefix());
+            roster.Add(() => new shaddressive());
             var rnd = new Random();
             var pts = new Dictionary<string, int>();
             var plls = new Dictionary<string, int>();
