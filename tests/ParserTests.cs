@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace telvolia.Tests
@@ -16,7 +17,7 @@ namespace telvolia.Tests
 
             Assert.Equal(3, state.YouID);
             Assert.Equal(3, state.All.Count);
-            Assert.Equal(new[] { 4, 5 }, Array.ConvertAll(new[] { state.Others[0], state.Others[1] }, p => p.ID));
+            Assert.Equal(new[] { 4, 5 }, state.Others.Select(p => p.ID));
             Assert.Equal(0.25, state.You.X);
             Assert.Equal(700, state.You.Energy);
             Assert.Equal(Math.PI / 2, state.You.Rotation, 9);

@@ -64,7 +64,7 @@ namespace TurnonmeServer
                 var angle = 2 * Math.PI * seats.Count / players;
                 var seat = new Seat
                 {
-                    Name = hello.Substring(5).TrimEnd('\r'),
+                    Name = hello.Substring(5),
                     Client = client,
                     Out = new StreamWriter(client.GetStream()) { NewLine = "\n" },
                     Ship = new Player
