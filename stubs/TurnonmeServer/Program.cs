@@ -127,8 +127,22 @@ namespace TurnonmeServer
             var most = seats.Max(s => s.Ship.Energy);
             File.WriteAllLines(ScoresFile, seats.Select(s => s.Name + " " + (s.Ship.Energy == most ? 1 : 0)));
             Console.WriteLine("game over: {0}", string.Join(", ", seats.Select(s => s.Name + " " + s.Ship.Energy)));
+            // Shut down the sending side only: every line sent arrives whole, then the end of the
+            // stream; the seat's Listen thread closes the client once the player's side ends.
             foreach (var seat in seats)
-                seat.Client.Close();
+            {
+                try
+                {
+                    seat.Client.Client?.Shutdown(SocketShutdown.Send);
+                }
+                catch (SocketException)
+                {
+                    // The player has left; its Listen thread closes the client.
+                }
+                catch (ObjectDisposedException)
+                {
+                }
+            }
         }
 
         static void Listen(StreamReader reader, Seat seat)
@@ -145,6 +159,7 @@ namespace TurnonmeServer
             catch (ObjectDisposedException)
             {
             }
+            seat.Client.Close();
         }
 
         static void Send(Seat seat, string line)
@@ -157,6 +172,9 @@ namespace TurnonmeServer
             catch (IOException)
             {
                 // A player that has left misses its states; the game goes on without it.
+            }
+            catch (ObjectDisposedException)
+            {
             }
         }
 
