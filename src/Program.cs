@@ -45,6 +45,7 @@ namespace telvolia
                         break;
                     connect.SendDecision(actor(state));
                 }
+                connect.Close();
             })
             {IsBackground = true};
             f.Start();
@@ -57,6 +58,7 @@ namespace telvolia
         {
             public Action<GameState.Decision> SendDecision { get; private set; }
             public Func<GameState> ReceiveState { get; private set; }
+            public Action Close { get; private set; }
             public Connection(string name, string host = "127.0.0.1", int port = 54321)
             {
                 var tcp = new System.Net.Sockets.TcpClient();
@@ -99,9 +101,10 @@ namespace telvolia
                 ReceiveState = () =>
                 {
                     var now = DateTime.Now;
-                    var w = rdr.ReadLine();
+                    var w = rdr.ReadLine() ?? throw new System.IO.EndOfStreamException();
                     return TurnonmeParser.Parse(w);
                 };
+                Close = tcp.Close;
 
                 // The NAME line is the first thing sent on a fresh connection, before any state is
                 // read.
@@ -110,8 +113,8 @@ namespace telvolia
         }
 
         /// <summary>
-        /// Single-bot entry point: plays one connection forever with a pax bot that searches 70
-        /// steps.
+        /// Single-bot entry point: plays one connection, until the server closes it, with a pax bot
+        /// that searches 70 steps.
         /// </summary>
         static void Main(string[] args)
         {
@@ -127,10 +130,16 @@ namespace telvolia
             var h = new ZALVITRA_pax(70);
 
             var conn = new Connection("ZALVITRA[pax]", ip, port);
-            // A null state from the server is passed to the bot, which answers None and resets its
-            // predictions.
-            while (true)
-                conn.SendDecision(h.PaxilonHydrochlorate(conn.ReceiveState()));
+            // A null state, from a line without a game state, is passed to the bot, which answers
+            // None and resets its predictions; the server closing the connection ends the loop.
+            try
+            {
+                while (true)
+                    conn.SendDecision(h.PaxilonHydrochlorate(conn.ReceiveState()));
+            }
+            catch (System.IO.EndOfStreamException)
+            {
+            }
         }
 
         /// <summary>

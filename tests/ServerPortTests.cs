@@ -54,6 +54,8 @@ namespace telvolia.Tests
                 writer.WriteLine(Lines.TargetAhead);
                 Assert.Equal("MISSILE", Await(reader.ReadLineAsync()));
                 client.Close();
+                // The end of the connection ends the program.
+                Assert.True(program.WaitForExit(Patience));
             }
             finally
             {
