@@ -22,10 +22,11 @@ namespace telvolia
         public TurnonmeWorld(int maxTimesteps, bool tcp, string Name="guru meditation")
         {
             _tcp = tcp;
+            TcpClient tcp1 = null;
             while (true)
                 try
                 {
-                    var tcp1 = new TcpClient();
+                    tcp1 = new TcpClient();
                     tcp1.Connect("127.0.0.1", 54321);
                     sw = new StreamWriter(tcp1.GetStream());
                     // This handshake ends lines with "\r\n", unlike Connection, which uses "\n".
@@ -50,15 +51,17 @@ namespace telvolia
 
                     State = TurnonmeParser.Parse(rdr.ReadLine());
 
-                    // Skips states until one shows us present with at least 1 energy.
+                    // Skips states until one shows us present with at least 1 energy; the server
+                    // closing the connection first throws, and the connection is tried again.
                     while (State == null || State.You == null||State.You.Energy<1)
-                        State = TurnonmeParser.Parse(rdr.ReadLine());
+                        State = TurnonmeParser.Parse(rdr.ReadLine() ?? throw new EndOfStreamException());
 
                     State.Tick(myble);
                     break;
                 }
                 catch
                 {
+                    tcp1?.Close();
                     Thread.Sleep(543);
                 }
         }
@@ -86,11 +89,12 @@ namespace telvolia
 
 
         /// <summary>
-        /// Only the TCP-mode world opened a reader; the parameterless constructor leaves rdr null.
+        /// Every world that connected opened a reader, whatever its tcp flag; the parameterless
+        /// constructor leaves rdr null.
         /// </summary>
         public void Dispose()
         {
-            if (_tcp)
+            if (rdr != null)
             {
                 rdr.BaseStream.Close();
             }

@@ -102,6 +102,8 @@ namespace telvolia.Tests
             try
             {
                 var world = Task.Run(() => new TurnonmeWorld(100, true, "guru"));
+                // A server that closes before you are alive is connected to again.
+                Accept(listener).Item1.Close();
                 var (client, reader, writer) = Accept(listener);
 
                 Assert.Equal("NAME guru", Await(reader.ReadLineAsync()));
