@@ -179,9 +179,9 @@ namespace telvolia
 
                     if (Other.ID != YouID)
                     {
-                        // Opponents choose from the table by tick modulo 8 and by their own index,
-                        // so each opponent repeats an 8-tick cycle.
-                        bullet1 = Other.Decide(new Decision[] { Decision.None, Decision.R, Decision.M, Decision.A, Decision.L }[loveact[t%8,i]]);
+                        // Opponents choose from the table by tick modulo 8 and by their own index
+                        // in Others, so each opponent repeats an 8-tick cycle.
+                        bullet1 = Other.Decide(new Decision[] { Decision.None, Decision.R, Decision.M, Decision.A, Decision.L }[loveact[t%8,Others.ToList().IndexOf(Other)]]);
                     }
                     else
                     {

@@ -25,5 +25,16 @@ namespace telvolia.Tests
             Assert.Equal(-0.5, parsed.You.X);
             Assert.Single(parsed.Missiles);
         }
+
+        [Fact]
+        public void TickTakesYouBeforeTheOthers()
+        {
+            var state = TurnonmeParser.Parse("{\"gamestate\":{\"you\":" + Lines.Ship(1, -0.5, -0.6, 0)
+                + ",\"others\":[" + Lines.Ship(2, 0.5, 0.5, 180) + "],\"missiles\":[]}}");
+
+            state.Tick(GameState.Decision.None);
+
+            Assert.True(state.Players[2].Energy < 1000);
+        }
     }
 }
