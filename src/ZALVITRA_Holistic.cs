@@ -157,12 +157,12 @@ namespace telvolia
 
                         var r = L.First;
 
-                        if (r != null && r.Value != null)
+                        if (r != null)
                         {
                             var d = r.Value.SqDistTo(p);
                             // If the prediction drifted by more than about 0.003 units (squared
-                            // distance 1e-5), the whole track is discarded and restarted from the
-                            // observation.
+                            // distance 1e-5), or is the null that ended the track, the whole track
+                            // is discarded and restarted from the observation.
                             if (d > 1e-5)
                             {
                                 L.Clear();
@@ -191,7 +191,7 @@ namespace telvolia
 
                         var r = L.First;
 
-                        if (r != null && r.Value != null)
+                        if (r != null)
                         {
                             var d = r.Value.SqDistTo(p);
                             if (d > 1e-5)

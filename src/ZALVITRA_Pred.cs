@@ -49,11 +49,11 @@ namespace telvolia
 
                     var f = m_.First;
 
-                    if (f != null && f.Value != null)
+                    if (f != null)
                     {
                         var d = f.Value.SqDistTo(m);
-                        // A prediction off by more than squared distance 1e-5 restarts the track
-                        // from the observed missile.
+                        // A prediction off by more than squared distance 1e-5, or the null that
+                        // ended the track, restarts the track from the observed missile.
                         if (d > 1e-5)
                         {
                             m_.Clear();
@@ -96,7 +96,7 @@ namespace telvolia
 
                     var f = l.First;
 
-                    if (f != null && f.Value != null)
+                    if (f != null)
                     {
                         var d = f.Value.SqDistTo(p);
                         if (d > 1e-5)

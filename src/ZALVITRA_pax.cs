@@ -46,11 +46,12 @@ namespace telvolia
                 {
                     // Drops last turn's head so the former second entry becomes the prediction for
                     // now; if it differs from the observed missile by more than 0.00001 squared
-                    // distance the track is rebuilt from the observation.
+                    // distance, or is the null that ended the track, the track is rebuilt from the
+                    // observation.
                     var preds = MissilePredictions[m.ID];
                     if (preds.Count > 0)
                         preds.RemoveFirst();
-                    if (preds.First != null && preds.First.Value != null)
+                    if (preds.First != null)
                     {
                         double accuracy = preds.First.Value.SqDistTo(m);
                         if (accuracy > 0.00001)
@@ -92,7 +93,7 @@ namespace telvolia
                     var preds = PlayerPredictions[p.ID];
                     if (preds.Count > 0)
                         preds.RemoveFirst();
-                    if (preds.First != null && preds.First.Value != null)
+                    if (preds.First != null)
                     {
                         var accuracy = preds.First.Value.SqDistTo(p);
                         if (accuracy > 0.00001)

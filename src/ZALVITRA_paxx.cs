@@ -44,10 +44,11 @@ namespace telvolia
 				{
 					var prediction = MissilePredictions[m.ID];
 					// One tick has passed, so the old head is dropped; if the new head disagrees
-					// with the observed state, the prediction restarts from the observation.
+					// with the observed state, or is the null that ended the prediction, the
+					// prediction restarts from the observation.
 					if(prediction.Count > 0)
 						prediction.RemoveFirst();
-					if(prediction.First != null && prediction.First.Value != null)
+					if(prediction.First != null)
 					{
 						var dist = ExtM.SqDistTo(prediction.First.Value, m);
 						if(dist > 0.00001)
@@ -110,7 +111,7 @@ namespace telvolia
 					var prediction = PlayerPredictions[p.ID];
 					if(prediction.Count > 0)
 						prediction.RemoveFirst();
-					if(prediction.First != null && prediction.First.Value != null)
+					if(prediction.First != null)
 					{
 						var dist = ExtM.SqDistTo(prediction.First.Value, p);
 						if(dist > 0.00001)
@@ -135,6 +136,7 @@ namespace telvolia
 		{
 			PlayerPredictions.Clear();
 			MissilePredictions.Clear();
+			stats.Clear();
 		}
 
 

@@ -29,6 +29,24 @@ namespace telvolia.Tests
             Assert.Equal(GameState.Decision.None, pax.PaxilonHydrochlorate(null));
         }
 
+        public static IEnumerable<object[]> Trackers()
+        {
+            yield return new object[] { new ZALVITRA_pax(70) };
+            yield return new object[] { new ZALVITRA_paxx(70) };
+            yield return new object[] { new ZALVITRA_Pred() };
+        }
+
+        [Theory]
+        [MemberData(nameof(Trackers))]
+        public void BotKeepsTrackOfAnEnemyThatOutlivesItsForecast(object bot)
+        {
+            var pax = (IPax)bot;
+            // The enemy's forecast ends in the sun, but the server still has it next tick.
+            pax.PaxilonHydrochlorate(TurnonmeParser.Parse(Lines.State(Lines.Ship(1, -0.5, -0.6, 0), Lines.Ship(2, 0.05, 0, 180))));
+
+            Assert.NotEqual(GameState.Decision.None, pax.PaxilonHydrochlorate(TurnonmeParser.Parse(Lines.TargetAhead)));
+        }
+
         [Fact]
         public void AggisThinksOfAMove()
         {
