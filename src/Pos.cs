@@ -41,10 +41,12 @@ namespace telvolia
         public double VelocityY { get; set; }
 
         /// <summary>
-        /// Copies every Entity field except X and Y, so position stays as it was.
+        /// Copies every Entity field, position included, as the copy constructor does.
         /// </summary>
         public Entity CopyFrom(Entity copy)
         {
+            X = copy.X;
+            Y = copy.Y;
             ID = copy.ID;
             Energy = copy.Energy;
             Rotation = copy.Rotation;
