@@ -84,7 +84,8 @@ namespace telvolia
                             {
                                 // The reward shrinks with the step of the hit. At step 0 it is 50
                                 // × 1.0001 × 0.6 ≈ 30, and near the last step it falls toward
-                                // zero. The 0.0001 keeps it above zero at the end.
+                                // zero. As in the other bots it is cut to whole energy, so a hit in
+                                // the last ten steps adds nothing.
                                 var chanse = 50.0 * (1.0001 - (double)i / state.PredictionSteps) * 0.6;
                                 player.Energy += (int)chanse;
                                 var next = m.Next;
