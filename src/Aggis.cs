@@ -43,10 +43,10 @@ namespace telvolia
 
 			// Keeps only the first node of each enemy missile's forecast chain. Walking Next gives
 			// that missile's position one step further on.
-			var missiles = predictedFuture.Booomms
+			var missiles = predictedFuture.Missiles
 				.Where(q => q.Value.First.Value.Owner != you.ID)
 				.Select(q => q.Value.First).ToArray();
-			var sukers = predictedFuture.Suckers
+			var ships = predictedFuture.All
 				.Where(q => q.Value.First.Value.ID != you.ID)
 				.Select(q => q.Value.First).ToArray();
 
@@ -82,7 +82,7 @@ namespace telvolia
 					// Takes fresh copies of the forecast pointer arrays, because the loop below
 					// advances or nulls the entries.
 					var mclo = missiles.ToArray();
-					var sclo = sukers.ToArray();
+					var sclo = ships.ToArray();
 					var commi = open.Dequeue();
 					var ptr2 = commi.First;
 					for (int j = 0; j < predictedFuture.PredictionSteps; j++)
@@ -101,8 +101,8 @@ namespace telvolia
 							{
 								// Earlier hits are worth more. At j=0 this gives 50*1.0001*0.6 =
 								// 30. At j=160 of 321 it gives about 15.
-								double xenon = 50 * (1.0001 - j / (double)predictedFuture.PredictionSteps) * 0.6;
-								me.Energy += (int)xenon;
+								double reward = 50 * (1.0001 - j / (double)predictedFuture.PredictionSteps) * 0.6;
+								me.Energy += (int)reward;
 								var removed = ptr1;
 								ptr1 = ptr1.Next;
 								removed.List.Remove(removed);
@@ -182,8 +182,8 @@ namespace telvolia
 			internal class Future
 			{
 				public int PredictionSteps { get; private set; }
-				public Dictionary<int, LinkedList<Missile>> Booomms { get; set; }
-				public Dictionary<int, LinkedList<Player>> Suckers { get; set; }
+				public Dictionary<int, LinkedList<Missile>> Missiles { get; set; }
+				public Dictionary<int, LinkedList<Player>> All { get; set; }
 				public int Time { get; private set; }
 
 				/// <summary>
@@ -197,13 +197,13 @@ namespace telvolia
 				)
 				{
 					PredictionSteps = predictionSteps;
-					Booomms = state.Missiles.ToDictionary(p => p.ID, p => new LinkedList<Missile>(new[] { p }));
-					Suckers = state.All.ToDictionary(p => p.ID, p => new LinkedList<Player>(new[] { p }));
+					Missiles = state.Missiles.ToDictionary(p => p.ID, p => new LinkedList<Missile>(new[] { p }));
+					All = state.All.ToDictionary(p => p.ID, p => new LinkedList<Player>(new[] { p }));
 
 					int youID = state.YouID;
 
-					var missiles = Booomms.Select(q => q.Value.First).ToList();
-					var sukers = Suckers.Select(q => q.Value.First).ToArray();
+					var missiles = Missiles.Select(q => q.Value.First).ToList();
+					var ships = All.Select(q => q.Value.First).ToArray();
 					var commit = commis == null ? null : commis.First;
 					for (int i = 0; i < PredictionSteps; i++)
 					{
@@ -223,7 +223,7 @@ namespace telvolia
 							if (next != null)
 							{
 								// A missile never hits its own owner.
-								var hit = sukers.FirstOrDefault(p => next.SqDistTo(p.Value) < 0.1 * 0.1 && next.Owner != p.Value.ID);
+								var hit = ships.FirstOrDefault(p => next.SqDistTo(p.Value) < 0.1 * 0.1 && next.Owner != p.Value.ID);
 								if (hit != null)
 								{
 									var victim = hit.Value;
@@ -231,11 +231,11 @@ namespace telvolia
 									victim.HitBy.Add(next.ID);
 									victim.Energy -= 50;
 
-									var attacller = sukers.FirstOrDefault(q => q.Value != null && q.Value.ID == next.Owner);
-									if(attacller != null)
+									var attacker = ships.FirstOrDefault(q => q.Value != null && q.Value.ID == next.Owner);
+									if(attacker != null)
 									{
-										attacller.Value.Energy += 50;
-										while (attacller.Next != null) attacller.List.RemoveLast();
+										attacker.Value.Energy += 50;
+										while (attacker.Next != null) attacker.List.RemoveLast();
 									}
 
 									missile.Next.Value = null;
@@ -244,14 +244,14 @@ namespace telvolia
 							missiles[j] = missile.Next;
 						}
 						j = 0;
-						for (; j < sukers.Length; j++)
+						for (; j < ships.Length; j++)
 						{
-							var guy = sukers[j];
+							var guy = ships[j];
 							if (guy.Value == null) continue;
 							if (guy.Next == null)
 							{
 								var fut = new Player(guy.Value);
-								Suckers[fut.ID].AddLast(fut.DoMove(true) ? fut : null);
+								All[fut.ID].AddLast(fut.DoMove(true) ? fut : null);
 							}
 							var future = guy.Next.Value;
 							if (future != null)
@@ -269,7 +269,7 @@ namespace telvolia
 								// 1 that DoMove(true) charges.
 								future.Energy -= 5;
 							}
-							sukers[j] = guy.Next;
+							ships[j] = guy.Next;
 						}
 					}
 				}

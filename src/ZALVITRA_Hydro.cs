@@ -185,8 +185,8 @@ namespace telvolia
             {
                 var future = new Aggis.Future(state, predictionSteps, plan);
                 PredictionSteps = future.PredictionSteps;
-                Missiles = future.Booomms;
-                All = future.Suckers;
+                Missiles = future.Missiles;
+                All = future.All;
             }
             /// <summary>
             /// Wraps a step offset t relative to Time into the range 0 to PredictionSteps − 1.

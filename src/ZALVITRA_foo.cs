@@ -21,8 +21,8 @@ namespace telvolia
 			{
 				var future = new Aggis.Future(state, predictionSteps, plan);
 				PredictionSteps = future.PredictionSteps;
-				Missiles = future.Booomms;
-				All = future.Suckers;
+				Missiles = future.Missiles;
+				All = future.All;
 			}
 
 			

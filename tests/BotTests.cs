@@ -70,7 +70,7 @@ namespace telvolia.Tests
             var state = TurnonmeParser.Parse(Lines.State(Lines.Ship(1, -0.5, -0.6, 0), Lines.Ship(2, 0.5, 0.5, 180),
                 Lines.Ship(7, -0.8, 0.6, 0, 1000, ",\"owner\":2")));
 
-            var missile = new Aggis.Future(state, 10).Booomms[7].First;
+            var missile = new Aggis.Future(state, 10).Missiles[7].First;
 
             Assert.NotNull(missile.Next);
             Assert.NotNull(missile.Next.Next);
