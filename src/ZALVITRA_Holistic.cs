@@ -24,7 +24,7 @@ namespace telvolia
             /// Maps an offset t from the current Time into the ring of PredictionSteps slots; e.g.
             /// with Time 430 and t 5 over 432 steps the slot is 3.
             /// </summary>
-            public int _(int t)
+            public int Slot(int t)
             {
                 return (Time + t) % PredictionSteps;
             }

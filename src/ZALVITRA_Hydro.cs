@@ -191,7 +191,7 @@ namespace telvolia
             /// <summary>
             /// Wraps a step offset t relative to Time into the range 0 to PredictionSteps − 1.
             /// </summary>
-            public int _(int t) { return (Time + t) % PredictionSteps; }
+            public int Slot(int t) { return (Time + t) % PredictionSteps; }
         }
 
         

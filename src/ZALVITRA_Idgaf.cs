@@ -144,7 +144,7 @@ namespace telvolia
 				All = future.All;
 			}
 
-			public int _(int t)
+			public int Slot(int t)
 			{
 				// Wraps the offset into 0..PredictionSteps-1.
 				return (Time + t)%PredictionSteps;

@@ -30,7 +30,7 @@ namespace telvolia
 			/// Maps a step offset onto a slot of the circular prediction buffer; with
 			/// PredictionSteps of 321 and Time of 300, an offset of 30 gives slot 9.
 			/// </summary>
-			public int _(int t)
+			public int Slot(int t)
 			{
 				return (Time + t) % PredictionSteps;
 			}

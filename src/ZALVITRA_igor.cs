@@ -96,7 +96,7 @@ namespace telvolia
                 Missiles = future.Missiles;
                 All = future.All;
             }
-            public int _(int t) { return (Time + t) % PredictionSteps; }
+            public int Slot(int t) { return (Time + t) % PredictionSteps; }
         }
         
         public string Name
