@@ -12,7 +12,7 @@ namespace telvolia
         {
             if (e == null || o == null)
                 return 666;
-            var d = new bd<double,double>(e.X - o.X, e.Y - o.Y);
+            var d = new Pair<double,double>(e.X - o.X, e.Y - o.Y);
             return d.x * d.x + d.y * d.y;
         }
 
