@@ -11,7 +11,7 @@ namespace telvolia
     {
         public int Score { get; set; }
         public List<int> HitBy { get; set; }
-        int MISSIDEES = int.MinValue;
+        int lastMissileId = int.MinValue;
 
         public Player()
         {
@@ -71,12 +71,11 @@ namespace telvolia
                 Energy = 0;
                 return false;
             }
-            // This value is the plain distance to the centre, not a squared one.
-            var sqPull = Math.Sqrt(sqd);
+            var distance = Math.Sqrt(sqd);
 
             // The pull shrinks as energy grows: at distance 0.5 with 1000 energy the step change
             // is 0.0005.
-            var vel = sqPull / Energy;
+            var vel = distance / Energy;
             VelocityX -= Math.Cos(rot) * vel;
             VelocityY -= Math.Sin(rot) * vel;
 
@@ -124,7 +123,7 @@ namespace telvolia
                     VelocityX += Math.Cos(Rotation) * C.ACCELERATION_FORCE;
                     VelocityY += Math.Sin(Rotation) * C.ACCELERATION_FORCE;
                     if (costsEnergy)
-                    Energy -= C.ACCELERATION_COST;
+                        Energy -= C.ACCELERATION_COST;
                     return null;
                 case GameState.Decision.L:
                     Rotate(-C.ROTATE_AMOUNT_RAD, costsEnergy);
@@ -134,14 +133,14 @@ namespace telvolia
                     return null;
                 case GameState.Decision.Mine:
                     if (costsEnergy)
-        {
-                    Energy -= C.MINE_COST;
-                }
+                    {
+                        Energy -= C.MINE_COST;
+                    }
                     // The mine aims along Atan2(Y, X), but its velocity uses the ship's Rotation.
                     return new Missile()
-{
-    ID = ++MISSIDEES,
-    X = X,
+                    {
+                        ID = ++lastMissileId,
+                        X = X,
                         Y = Y,
                         Rotation = Math.Atan2(Y,X),
                         Owner = ID,
@@ -154,10 +153,10 @@ namespace telvolia
                     if (costsEnergy)
                     {
                         Energy -= C.MISSILE_COST;
-                }
+                    }
                     return new Missile()
                     {
-                        ID = ++MISSIDEES,
+                        ID = ++lastMissileId,
                         X = X,
                         Y = Y,
                         Rotation = Rotation,

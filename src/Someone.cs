@@ -82,7 +82,7 @@ namespace telvolia
 		/// The counter starts at int.MinValue, so the first weapon gets ID int.MinValue+1. The
 		/// counter is per instance, so copies restart it.
 		/// </summary>
-		private int MISSIDEES = int.MinValue;
+		private int lastMissileId = int.MinValue;
 
 		public Weapon Decide(GameState.Decision decision, bool costsEnergy = true)
 		{
@@ -104,7 +104,7 @@ namespace telvolia
 				case GameState.Decision.Mine:
 					if (costsEnergy) Energy -= 20;
 					var mine = new Weapon();
-					mine.ID = ++MISSIDEES;
+					mine.ID = ++lastMissileId;
 					mine.X = X;
 					mine.Y = Y;
 					// A mine faces away from the sun while it drifts in the ship's heading.
@@ -118,7 +118,7 @@ namespace telvolia
 				case GameState.Decision.M:
 					if (costsEnergy) Energy -= 10;
 					var missile = new Weapon();
-					missile.ID = ++MISSIDEES;
+					missile.ID = ++lastMissileId;
 					missile.X = X;
 					missile.Y = Y;
 					missile.Rotation = Rotation;
