@@ -97,8 +97,8 @@ namespace telvolia
             if (sqspeed > 0.0025)
             {
                 var heading = System.Math.Atan2(VelocityY, VelocityX);
-                VelocityX = System.Math.Cos(heading) * 0.05;
-                VelocityY = System.Math.Sin(heading) * 0.05;
+                VelocityX = System.Math.Cos(heading) * C.MISSILE_MAX_SPEED;
+                VelocityY = System.Math.Sin(heading) * C.MISSILE_MAX_SPEED;
             }
 
 

@@ -33,14 +33,14 @@ namespace telvolia
 		/// <summary>
 		/// Each step turns 10 degrees, which is 0.1745 radians.
 		/// </summary>
-		public void Rotate(int steps, int costsEnergyForSteps = 1)
+		public void Rotate(int steps, int costsEnergyForSteps = C.ROTATE_COST)
 		{
 			Energy -= costsEnergyForSteps;
-			Rotation = C.rot(Rotation + 0.17453292519943295 * steps);
+			Rotation = C.rot(Rotation + C.ROTATE_AMOUNT_RAD * steps);
 		}
 		private void Rotate(double amount, bool costsEnergy = true)
 		{
-			if (costsEnergy) Energy -= 1;
+			if (costsEnergy) Energy -= C.ROTATE_COST;
 			Rotation = C.rot(Rotation + amount);
 		}
 
@@ -53,7 +53,7 @@ namespace telvolia
 			double angle = Math.Atan2(Y, X);
 			double distSq = X * X + Y * Y;
 			// A ship within 0.1 of the sun loses all of its energy.
-			if (distSq < 0.1 * 0.1) { Energy = 0; return false; }
+			if (distSq < C.SUN_RADIUS_SQ) { Energy = 0; return false; }
 			// The pull weakens as energy rises. At distance 0.5 with 100 energy it is 0.005.
 			var dist = Math.Sqrt(distSq) / Energy;
 
@@ -61,10 +61,10 @@ namespace telvolia
 			VelocityY -= Math.Sin(angle) * dist;
 			// Each velocity component is clamped on its own, so diagonal speed can reach about
 			// 0.0707.
-			if (VelocityX > 0.05) VelocityX = 0.05;
-			if (VelocityY > 0.05) VelocityY = 0.05;
-			if (VelocityX < -0.05) VelocityX = -0.05;
-			if (VelocityY < -0.05) VelocityY = -0.05;
+			if (VelocityX > C.MISSILE_MAX_SPEED) VelocityX = C.MISSILE_MAX_SPEED;
+			if (VelocityY > C.MISSILE_MAX_SPEED) VelocityY = C.MISSILE_MAX_SPEED;
+			if (VelocityX < -C.MISSILE_MAX_SPEED) VelocityX = -C.MISSILE_MAX_SPEED;
+			if (VelocityY < -C.MISSILE_MAX_SPEED) VelocityY = -C.MISSILE_MAX_SPEED;
 
 			X += VelocityX;
 			Y += VelocityY;
@@ -91,18 +91,18 @@ namespace telvolia
 				case GameState.Decision.None:
 					return null; // z.B. energie=0 und kein missile
 				case GameState.Decision.A:
-					VelocityX += Math.Cos(Rotation) * 0.001;
-					VelocityY += Math.Sin(Rotation) * 0.001;
-					if (costsEnergy) Energy -= 2;
+					VelocityX += Math.Cos(Rotation) * C.ACCELERATION_FORCE;
+					VelocityY += Math.Sin(Rotation) * C.ACCELERATION_FORCE;
+					if (costsEnergy) Energy -= C.ACCELERATION_COST;
 					return null;
 				case GameState.Decision.L:
-					Rotate(-0.17453292519943295, costsEnergy);
+					Rotate(-C.ROTATE_AMOUNT_RAD, costsEnergy);
 					return null;
 				case GameState.Decision.R:
-					Rotate( 0.17453292519943295, costsEnergy);
+					Rotate( C.ROTATE_AMOUNT_RAD, costsEnergy);
 					return null;
 				case GameState.Decision.Mine:
-					if (costsEnergy) Energy -= 20;
+					if (costsEnergy) Energy -= C.MINE_COST;
 					var mine = new Weapon();
 					mine.ID = ++lastMissileId;
 					mine.X = X;
@@ -116,7 +116,7 @@ namespace telvolia
 					mine.Energy = 5000;
 					return mine;
 				case GameState.Decision.M:
-					if (costsEnergy) Energy -= 10;
+					if (costsEnergy) Energy -= C.MISSILE_COST;
 					var missile = new Weapon();
 					missile.ID = ++lastMissileId;
 					missile.X = X;
@@ -124,8 +124,8 @@ namespace telvolia
 					missile.Rotation = Rotation;
 					missile.Owner = ID;
 					missile.Type = "NORMAL";
-					missile.VelocityX = Math.Cos(Rotation) * 0.05;
-					missile.VelocityY = Math.Sin(Rotation) * 0.05;
+					missile.VelocityX = Math.Cos(Rotation) * C.MISSILE_MAX_SPEED;
+					missile.VelocityY = Math.Sin(Rotation) * C.MISSILE_MAX_SPEED;
 					missile.Energy = 1000;
 					return missile;
 				default:

@@ -22,16 +22,16 @@ namespace telvolia
 		{
 			double distSq = X * X + Y * Y;
 			// A missile within 0.1 of the sun is destroyed.
-			if (distSq < 0.1 * 0.1) { return false; }
+			if (distSq < C.SUN_RADIUS_SQ) { return false; }
 
 			double velSq = VelocityX * VelocityX + VelocityY * VelocityY;
 			double angle;
 			// Speed is capped at 0.05 before gravity is added.
-			if (velSq > 0.05 * 0.05)
+			if (velSq > C.MISSILE_MAX_SPEED_SQ)
 			{
 				angle = Math.Atan2(VelocityY, VelocityX);
-				VelocityX = Math.Cos(angle) * 0.05;
-				VelocityY = Math.Sin(angle) * 0.05;
+				VelocityX = Math.Cos(angle) * C.MISSILE_MAX_SPEED;
+				VelocityY = Math.Sin(angle) * C.MISSILE_MAX_SPEED;
 			}
 
 			// Gravity grows with distance from the sun: a pull of 0.0005 at distance 0.5.
