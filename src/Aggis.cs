@@ -96,12 +96,12 @@ namespace telvolia
 							// The own missile scores when it comes within 0.1 of any ship's
 							// forecast position, including the own ship's. Nothing removes that
 							// ship from the forecast.
-							var possibleTarget = sclo.FirstOrDefault(p => p.Value.SqDistTo(m) < 0.1 * 0.1);
+							var possibleTarget = sclo.FirstOrDefault(p => p.Value.SqDistTo(m) < C.SUN_RADIUS_SQ);
 							if(possibleTarget != null)
 							{
 								// Earlier hits are worth more. At j=0 this gives 50*1.0001*0.6 =
 								// 30. At j=160 of 321 it gives about 15.
-								double reward = 50 * (1.0001 - j / (double)predictedFuture.PredictionSteps) * 0.6;
+								double reward = C.MISSILE_DAMAGE * (1.0001 - j / (double)predictedFuture.PredictionSteps) * 0.6;
 								me.Energy += (int)reward;
 								var removed = ptr1;
 								ptr1 = ptr1.Next;
@@ -131,9 +131,9 @@ namespace telvolia
 							if (missile == null || missile.Value == null) continue;
 							var missileValue = missile.Value;
 							// An enemy missile that hits is dropped so that it counts only once.
-							if (missileValue.SqDistTo(me) < 0.1 * 0.1)
+							if (missileValue.SqDistTo(me) < C.SUN_RADIUS_SQ)
 							{
-								me.Energy -= 50;
+								me.Energy -= C.MISSILE_DAMAGE;
 								mclo[i] = null;
 							}
 							else mclo[i] = missile.Next;
@@ -223,18 +223,18 @@ namespace telvolia
 							if (next != null)
 							{
 								// A missile never hits its own owner.
-								var hit = ships.FirstOrDefault(p => next.SqDistTo(p.Value) < 0.1 * 0.1 && next.Owner != p.Value.ID);
+								var hit = ships.FirstOrDefault(p => next.SqDistTo(p.Value) < C.SUN_RADIUS_SQ && next.Owner != p.Value.ID);
 								if (hit != null)
 								{
 									var victim = hit.Value;
 									if (victim.HitBy == null) victim.HitBy = new List<int>();
 									victim.HitBy.Add(next.ID);
-									victim.Energy -= 50;
+									victim.Energy -= C.MISSILE_DAMAGE;
 
 									var attacker = ships.FirstOrDefault(q => q.Value != null && q.Value.ID == next.Owner);
 									if(attacker != null)
 									{
-										attacker.Value.Energy += 50;
+										attacker.Value.Energy += C.MISSILE_DAMAGE;
 										while (attacker.Next != null) attacker.List.RemoveLast();
 									}
 

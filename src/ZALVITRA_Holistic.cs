@@ -72,7 +72,7 @@ namespace telvolia
                         {
                             // A hit counts within 0.1 units (compared as squared distance 0.01),
                             // and a missile never hits its own owner.
-                            var p_ = pc.FirstOrDefault(p => m_.SqDistTo(p.Value) < 0.1 * 0.1 && !(m_.Owner == p.Value.ID));
+                            var p_ = pc.FirstOrDefault(p => m_.SqDistTo(p.Value) < C.SUN_RADIUS_SQ && !(m_.Owner == p.Value.ID));
                             if (p_ != null)
                             {
                                 var target = p_.Value;
@@ -86,11 +86,11 @@ namespace telvolia
                                     // A hit moves 50 energy from target to shooter, so both
                                     // players' later predicted states are stale and their tails
                                     // are cut back to the current node.
-                                    target.Energy -= 50;
+                                    target.Energy -= C.MISSILE_DAMAGE;
                                     var p__ = pc.FirstOrDefault(q => q.Value != null && q.Value.ID == m_.Owner);
                                     if (p__ != null)
                                     {
-                                        p__.Value.Energy += 50;
+                                        p__.Value.Energy += C.MISSILE_DAMAGE;
 
                                         while (p__.Next != null)
                                             p__.List.RemoveLast();
@@ -263,7 +263,7 @@ namespace telvolia
                     {
                         if (m.DoMove())
                         {
-                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(m) < 0.1 * 0.1))
+                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(m) < C.SUN_RADIUS_SQ))
                                 return GameState.Decision.M;
                         }
                         else
@@ -275,7 +275,7 @@ namespace telvolia
                     for (int I = ml.Count - 1; I >= 0; I--)
                         if (ml[I].DoMove())
                         {
-                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(ml[I]) < 0.1 * 0.1))
+                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(ml[I]) < C.SUN_RADIUS_SQ))
                                 return GameState.Decision.L;
                         }
                         else
@@ -284,7 +284,7 @@ namespace telvolia
                     for (int I = mr.Count - 1; I >= 0; I--)
                         if (mr[I].DoMove())
                         {
-                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(mr[I]) < 0.1 * 0.1))
+                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(mr[I]) < C.SUN_RADIUS_SQ))
                                 return GameState.Decision.R;
                         }
                         else

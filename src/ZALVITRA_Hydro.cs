@@ -79,14 +79,14 @@ namespace telvolia
                             m.Value.DoMove();
                             // A hit means coming within 0.1 units, compared as squared distances
                             // so no square root is needed.
-                            var hit = deadp.FirstOrDefault(p => p.Value.SqDistTo(m.Value) < 0.1 * 0.1);
+                            var hit = deadp.FirstOrDefault(p => p.Value.SqDistTo(m.Value) < C.SUN_RADIUS_SQ);
                             if (hit != null)
                             {
                                 // The reward shrinks with the step of the hit. At step 0 it is 50
                                 // × 1.0001 × 0.6 ≈ 30, and near the last step it falls toward
                                 // zero. As in the other bots it is cut to whole energy, so a hit in
                                 // the last ten steps adds nothing.
-                                var chanse = 50.0 * (1.0001 - (double)i / state.PredictionSteps) * 0.6;
+                                var chanse = C.MISSILE_DAMAGE * (1.0001 - (double)i / state.PredictionSteps) * 0.6;
                                 player.Energy += (int)chanse;
                                 var next = m.Next;
                                 // Takes the next node before removing this one, since removal
@@ -113,9 +113,9 @@ namespace telvolia
                             if (mdir != null && mdir.Value != null)
                             {
                                 Missile mv = mdir.Value;
-                                if (mv.SqDistTo(player) < 0.1 * 0.1)
+                                if (mv.SqDistTo(player) < C.SUN_RADIUS_SQ)
                                 {
-                                    player.Energy -= 50.0;
+                                    player.Energy -= C.MISSILE_DAMAGE;
                                     // Nulling the cursor makes each enemy missile count at most
                                     // one hit.
                                     deadm[f] = null;

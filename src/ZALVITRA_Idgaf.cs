@@ -66,13 +66,13 @@ namespace telvolia
 						while (m != null)
 						{
 							m.Value.DoMove();
-							var target = APL.FirstOrDefault((q) => ExtM.SqDistTo(q.Value, m.Value) < 0.1 * 0.1);
+							var target = APL.FirstOrDefault((q) => ExtM.SqDistTo(q.Value, m.Value) < C.SUN_RADIUS_SQ);
 							if (target != null)
 							{
 								// Hits score more the earlier they land. With PredictionSteps 10,
 								// t 0 gives (int)(50*1.0001) = 50 and t 5 gives (int)25.005 = 25.
 								p.Energy +=
-									(int) (50 * (1.0001 - (double)t / current.PredictionSteps));
+									(int) (C.MISSILE_DAMAGE * (1.0001 - (double)t / current.PredictionSteps));
 								var temp = m.List;
 								var temp1 = m;
 								m = m.Next;
@@ -98,9 +98,9 @@ namespace telvolia
 							{
 								var missile = z.Value;
 								
-								if (ExtM.SqDistTo(missile, p) < 0.1 * 0.1)
+								if (ExtM.SqDistTo(missile, p) < C.SUN_RADIUS_SQ)
 								{
-									p.Energy -= 50;
+									p.Energy -= C.MISSILE_DAMAGE;
 									// Clear the slot so a missile costs energy only once.
 									// Otherwise move it to its next predicted position.
 									LMS[i] = null;

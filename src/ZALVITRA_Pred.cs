@@ -165,7 +165,7 @@ namespace telvolia
                     {
                         // A hit is any opponent within 0.1 units; the decision that launched the
                         // missile is returned.
-                        var fertilizedEgge = players.FirstOrDefault(p => sperm.SqDistTo(p.Value) < 0.1 * 0.1);
+                        var fertilizedEgge = players.FirstOrDefault(p => sperm.SqDistTo(p.Value) < C.SUN_RADIUS_SQ);
                         if (fertilizedEgge != null)
                         {
                             return sperm.ToGet;
@@ -201,7 +201,7 @@ namespace telvolia
                     {
                         if (sperm.DoMove())
                         {
-                            var hit = players.FirstOrDefault(p => sperm.SqDistTo(p.Value) < 0.1 * 0.1);
+                            var hit = players.FirstOrDefault(p => sperm.SqDistTo(p.Value) < C.SUN_RADIUS_SQ);
                             if (hit != null)
                             {
                                 return sperm.ToGet;

@@ -132,7 +132,7 @@ namespace telvolia
 							{
 								if(!time_to_notification.HasValue)
 									time_to_notification = t;
-								var expected_bonus = 50.0 * (1.0001 - t / (double)state.PredictionSteps) * 0.6;
+								var expected_bonus = C.MISSILE_DAMAGE * (1.0001 - t / (double)state.PredictionSteps) * 0.6;
 								you_a.Energy += (int)expected_bonus;
 								// Take the successor before unlinking, since a removed node no
 								// longer links onward.
@@ -169,7 +169,7 @@ namespace telvolia
 								// dropped so it cannot hit twice.
 								if(ExtM.SqDistTo(m, you_a) < 0.01)
 								{
-									you_a.Energy -= 50;
+									you_a.Energy -= C.MISSILE_DAMAGE;
 									arr1[j] = null;
 								}
 								else
