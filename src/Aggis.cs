@@ -172,10 +172,8 @@ namespace telvolia
 					open.Enqueue(x);
 				}
 
-				DateTime end = DateTime.Now;
-				var runTime = end.Subtract(start);
 				// Hard time budget. The loop may end partway through refinement.
-				if (runTime.TotalMilliseconds >= 48) break;
+				if (DateTime.Now.Subtract(start).TotalMilliseconds >= 48) break;
 			} while (true);
 			return committing;
 		}

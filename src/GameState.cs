@@ -24,7 +24,6 @@ namespace telvolia
             M,
             Mine
         }
-        double oc;
         int[,] loveact;
         public List<Missile> Missiles { get; set; }
         public List<Player> All { get; set; }
@@ -92,7 +91,6 @@ namespace telvolia
             // R.
             if (first)
             {
-                oc = Others.Count;
                 first = false;
                 loveact = new int[8, Others.Count];
                 for(int i = 0; i<8; i++)

@@ -100,7 +100,6 @@ namespace telvolia
 
                 ReceiveState = () =>
                 {
-                    var now = DateTime.Now;
                     var w = rdr.ReadLine() ?? throw new System.IO.EndOfStreamException();
                     return TurnonmeParser.Parse(w);
                 };

@@ -1,7 +1,6 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace telvolia
 {
@@ -49,7 +48,6 @@ namespace telvolia
         /// </summary>
         static void Build(GameState state, JsonTextReader r)
         {
-            var sb = new StringBuilder();
             do
             {
                 if (r.Value == null)

@@ -9,7 +9,6 @@ namespace telvolia
     public class TurnonmeWorld
     {
  
-        private TurnonmeParser _parser;
         private StreamReader rdr;
         private StreamWriter sw;
         private bool _tcp;

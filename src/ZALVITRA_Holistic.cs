@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Redzen.Numerics;
-
 namespace telvolia
 {
     public class ZALVITRA_Holistic : IPax
@@ -222,7 +220,7 @@ namespace telvolia
 
             // Keeps extending the prediction until about 23 ms of this call have passed; later
             // calls carry on from the longer tracks.
-            while (true && (DateTime.Now.Subtract(t1).TotalMilliseconds < 23))
+            while (DateTime.Now.Subtract(t1).TotalMilliseconds < 23)
             {
                 alea.Predict();
             }

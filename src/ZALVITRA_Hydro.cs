@@ -23,7 +23,6 @@ namespace telvolia
             // does, the result stays None.
             var bestScore = 0.0;
             var res = GameState.Decision.None;
-            var count = 0;
             var maxSolutionIndex = -1;
             var you = gamestate.You;
             // If the move fails on the real state, no plan is searched.
@@ -59,7 +58,6 @@ namespace telvolia
             }
             while (true)
             {
-                count++;
                 if (open.Count > 0)
                 {
                     var missiles = new LinkedList<Missile>();
@@ -163,11 +161,9 @@ namespace telvolia
                     nsol.AddLast(nsol.Last.Value);
                     open.Enqueue(nsol);
                 }
-                var tNow = DateTime.Now;
-                var ts = tNow.Subtract(tStart);
                 // The time budget is about 48 ms. The clock is only checked between candidates, so
                 // one long replay can run past it.
-                if (ts.TotalMilliseconds >= 48) break; 
+                if (DateTime.Now.Subtract(tStart).TotalMilliseconds >= 48) break; 
             }
             return res;
         }

@@ -43,10 +43,8 @@ namespace telvolia
 				enq(aline, GameState.Decision.M);
 			}
 
-			int iter = 0;
 			do
 			{
-				iter++;
 				if (open.Count > 0)
 				{
 					var moves = new LinkedList<Missile>();
@@ -73,12 +71,11 @@ namespace telvolia
 								// t 0 gives (int)(50*1.0001) = 50 and t 5 gives (int)25.005 = 25.
 								p.Energy +=
 									(int) (C.MISSILE_DAMAGE * (1.0001 - (double)t / current.PredictionSteps));
-								var temp = m.List;
-								var temp1 = m;
+								var removed = m;
 								m = m.Next;
 								// Step to the next node before removing this one, so the walk can
 								// go on.
-								temp.Remove(temp1);
+								removed.List.Remove(removed);
 							}
 							else m = m.Next;
 						}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Collections;
 
 namespace telvolia
 {
@@ -39,7 +38,7 @@ namespace telvolia
 		public GameState.Decision PaxilonHydrochlorate(GameState gamestate)
 		{
 			// Horizon of 321 simulated ticks per candidate path.
-			int PREDICTION_STEPS = 148 + 173;
+			int PREDICTION_STEPS = 321;
 			if(gamestate == null)
 				return GameState.Decision.None;
 			var start_time = DateTime.Now;
@@ -54,8 +53,6 @@ namespace telvolia
 			var max_time = 0;
 
 			LinkedList<GameState.Decision> sperm;
-
-			var depth = 0;
 
 			var you = gamestate.You;
 			// If the current ship cannot advance one tick there is nothing to search, so no move
@@ -101,7 +98,6 @@ namespace telvolia
 
 			do
 			{
-				depth++;
 				if(open.Count > 0)
 				{
 					var msl = new LinkedList<Missile>();

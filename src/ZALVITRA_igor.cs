@@ -18,7 +18,6 @@ namespace telvolia
             var bestScore = 0.0;
             var res = GameState.Decision.None;
             var bestYpos = 0;
-            var count = 0;
             var you = gamestate.You;
             if (!you.DoMove(false)) return GameState.Decision.None;
             Action<IEnumerable<GameState.Decision>, GameState.Decision> addToOpen =
@@ -30,7 +29,6 @@ namespace telvolia
                 };
             while (true)
             {
-                count++;
                 if (open.Count > 0)
                 {
                     var solution = open.Dequeue();
@@ -72,10 +70,8 @@ namespace telvolia
                     // empty and is never simulated.
                     optimumSolutions.Clear();
                 }
-                var tNow = DateTime.Now;
-                var ts = tNow.Subtract(tStart);
                 // The budget here is about 42 ms, checked only between iterations.
-                if (ts.TotalMilliseconds >= 42) break; 
+                if (DateTime.Now.Subtract(tStart).TotalMilliseconds >= 42) break; 
             }
             return res;  
         }

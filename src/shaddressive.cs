@@ -46,7 +46,7 @@ namespace telvolia
             {
                 var heading = Math.Atan2(eY, eX);
                 // Pull grows with distance from the origin and is divided by the target's energy.
-                var gravityAccel = Math.Sqrt(eX*eX + eY*eY)/ (double) enemy.Energy;
+                var gravityAccel = Math.Sqrt(eX*eX + eY*eY)/ enemy.Energy;
 
                 eindiciumX -= Math.Cos(heading)*gravityAccel;
                 eindiciumY -= Math.Sin(heading)*gravityAccel;
