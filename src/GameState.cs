@@ -24,7 +24,7 @@ namespace telvolia
             M,
             Mine
         }
-        int[,] loveact;
+        int[,] opponentActions;
         public List<Missile> Missiles { get; set; }
         public List<Player> All { get; set; }
         public int YouID {
@@ -92,11 +92,11 @@ namespace telvolia
             if (first)
             {
                 first = false;
-                loveact = new int[8, Others.Count];
+                opponentActions = new int[8, Others.Count];
                 for(int i = 0; i<8; i++)
                 {
                     for(int j = 0; j < Others.Count; j++)
-                        loveact[i, j] = (int)(C.RNG.NextDouble()*C.RNG.NextDouble()*5)%5;
+                        opponentActions[i, j] = (int)(C.RNG.NextDouble()*C.RNG.NextDouble()*5)%5;
                 }
             }
             t++;
@@ -121,10 +121,10 @@ namespace telvolia
                     if (player.ID == missile.Owner)
                         continue;
 
-                    var jx = player.X - missile.X;
-                    var y = player.Y - missile.Y;
+                    var dx = player.X - missile.X;
+                    var dy = player.Y - missile.Y;
                     
-                    var sqdist = jx * jx + y * y;
+                    var sqdist = dx * dx + dy * dy;
                     // The hit test reuses the sun radius, 0.1, as the hit distance. The owner
                     // gains exactly the damage the target loses.
                     if (sqdist < C.SUN_RADIUS_SQ )
@@ -143,8 +143,8 @@ namespace telvolia
                         {
                             closestd = sqdist;
                             closest = player;
-                            cdx = jx;
-                            cdy = y;
+                            cdx = dx;
+                            cdy = dy;
                         }
                     }
 
@@ -179,7 +179,7 @@ namespace telvolia
                     {
                         // Opponents choose from the table by tick modulo 8 and by their own index
                         // in Others, so each opponent repeats an 8-tick cycle.
-                        bullet1 = Other.Decide(new Decision[] { Decision.None, Decision.R, Decision.M, Decision.A, Decision.L }[loveact[t%8,Others.ToList().IndexOf(Other)]]);
+                        bullet1 = Other.Decide(new Decision[] { Decision.None, Decision.R, Decision.M, Decision.A, Decision.L }[opponentActions[t%8,Others.ToList().IndexOf(Other)]]);
                     }
                     else
                     {

@@ -7,13 +7,13 @@ namespace telvolia
 {
     public class Program
     {
-        static List<Thread> freds = new List<Thread>();
+        static List<Thread> threads = new List<Thread>();
 
         /// <summary>
         /// Starts one background bot thread that loops receive, decide, send until the read throws
-        /// or yields null; the thread is recorded in freds so the harness can join it.
+        /// or yields null; the thread is recorded in threads so the harness can join it.
         /// </summary>
-        static void DoThe(string name, Func<GameState, GameState.Decision> actor, string host = "127.0.0.1", int port = 54321, bool timing = false)
+        static void StartBot(string name, Func<GameState, GameState.Decision> actor, string host = "127.0.0.1", int port = 54321, bool timing = false)
         {
             var f = new Thread(() =>
             {
@@ -50,7 +50,7 @@ namespace telvolia
             {IsBackground = true};
             f.Start();
 
-            freds.Add(f);
+            threads.Add(f);
 
         }
 
@@ -162,39 +162,39 @@ namespace telvolia
             roster.Add(() => new ZALVITRA_zefix());
             roster.Add(() => new shaddressive());
             var rnd = new Random();
-            var pts = new Dictionary<string, int>();
-            var plls = new Dictionary<string, int>();
+            var points = new Dictionary<string, int>();
+            var played = new Dictionary<string, int>();
 
             while (true)
             {
                 const string ip = "127.0.0.1";
                 const int port = 54321;
                 // Copying the roster lets each round draw every entry once, without replacement.
-                var plS = roster.ToList();
+                var pool = roster.ToList();
                 Enumerable.Range(0, 4).ToList().ForEach(p =>
                 {
-                    var idx = rnd.Next(0, plS.Count);
-                    var jonny = plS[idx]();
-                    plS.RemoveAt(idx);
+                    var idx = rnd.Next(0, pool.Count);
+                    var bot = pool[idx]();
+                    pool.RemoveAt(idx);
                     // Name keys both dictionaries, so roster entries with the same name share one
                     // row of results.
-                    if (!plls.ContainsKey(jonny.Name))
+                    if (!played.ContainsKey(bot.Name))
                     {
-                        plls.Add(jonny.Name, 0);
-                        pts.Add(jonny.Name, 0);
+                        played.Add(bot.Name, 0);
+                        points.Add(bot.Name, 0);
                     }
-                    plls[jonny.Name]++;
-                    DoThe(jonny.Name, jonny.PaxilonHydrochlorate, host: ip, port: port, timing: false);
+                    played[bot.Name]++;
+                    StartBot(bot.Name, bot.PaxilonHydrochlorate, host: ip, port: port, timing: false);
                 });
 
                 // Waits for all four bot threads to finish the game before the score file is read.
-                foreach (var fred in freds)
+                foreach (var thread in threads)
                 {
-                    fred.Join();
+                    thread.Join();
                     Thread.Sleep(1);
                 }
                 Thread.Sleep(1);
-                freds.Clear();
+                threads.Clear();
 
                 // Each line is expected as "name points"; a malformed line makes int.Parse throw.
                 var lines = System.IO.File.ReadAllLines(@"d:\turnonme\scores.txt");
@@ -203,14 +203,14 @@ namespace telvolia
                     .ToList();
 
                 foreach (var scorerecord in scores)
-                    pts[scorerecord.Item1] += scorerecord.Item2;
+                    points[scorerecord.Item1] += scorerecord.Item2;
 
                 Console.Clear();
-                foreach (var pll in plls)
+                foreach (var pll in played)
                 {
                     // Percent is total points over games played, e.g. 3 points in 12 games prints
                     // " 25".
-                    Console.WriteLine("{0}\twon {1}% of {2} games", pll.Key, Math.Round(pts[pll.Key] * 100.00 / pll.Value).ToString().PadLeft(3), pll.Value);
+                    Console.WriteLine("{0}\twon {1}% of {2} games", pll.Key, Math.Round(points[pll.Key] * 100.00 / pll.Value).ToString().PadLeft(3), pll.Value);
                 }
             }
 

@@ -21,31 +21,31 @@ namespace telvolia
         public TurnonmeWorld(int maxTimesteps, bool tcp, string Name="guru meditation")
         {
             _tcp = tcp;
-            TcpClient tcp1 = null;
+            TcpClient client = null;
             while (true)
                 try
                 {
-                    tcp1 = new TcpClient();
-                    tcp1.Connect("127.0.0.1", 54321);
-                    sw = new StreamWriter(tcp1.GetStream());
+                    client = new TcpClient();
+                    client.Connect("127.0.0.1", 54321);
+                    sw = new StreamWriter(client.GetStream());
                     // This handshake ends lines with "\r\n", unlike Connection, which uses "\n".
                     sw.Write("NAME " + Name+"\r\n");
                     sw.Flush();
-                    rdr = new StreamReader(tcp1.GetStream());
+                    rdr = new StreamReader(client.GetStream());
 
                     State = TurnonmeParser.Parse(rdr.ReadLine());
 
-                    var myble = GameState.Decision.None;
+                    var decision = GameState.Decision.None;
 
-                    // myble is always None here, so an empty string is written.
+                    // decision is always None here, so an empty string is written.
                     sw.Write(
-                            myble == GameState.Decision.A
+                            decision == GameState.Decision.A
                                 ? "ACCELERATE\n"
-                                : myble == GameState.Decision.L
+                                : decision == GameState.Decision.L
                                     ? "LEFT\n"
-                                    : myble == GameState.Decision.R
+                                    : decision == GameState.Decision.R
                                         ? "RIGHT\n"
-                                        : myble == GameState.Decision.M ? "MISSILE\n" : myble == GameState.Decision.Mine ? "Mine\n" : "");
+                                        : decision == GameState.Decision.M ? "MISSILE\n" : decision == GameState.Decision.Mine ? "Mine\n" : "");
                     sw.Flush();
 
                     State = TurnonmeParser.Parse(rdr.ReadLine());
@@ -55,12 +55,12 @@ namespace telvolia
                     while (State == null || State.You == null||State.You.Energy<1)
                         State = TurnonmeParser.Parse(rdr.ReadLine() ?? throw new EndOfStreamException());
 
-                    State.Tick(myble);
+                    State.Tick(decision);
                     break;
                 }
                 catch
                 {
-                    tcp1?.Close();
+                    client?.Close();
                     Thread.Sleep(543);
                 }
         }
@@ -69,12 +69,12 @@ namespace telvolia
         {
         }
 
-        private double t(double y, double x)
+        private double Angle(double y, double x)
         {
             return Math.Atan2(y, x);
         }
 
-        private double r(Entity p)
+        private double Radius(Entity p)
         {
             return Math.Sqrt(p.X * p.X + p.Y * p.Y);
         }
