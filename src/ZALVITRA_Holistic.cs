@@ -65,36 +65,36 @@ namespace telvolia
                         }
 
 
-                        var m_ = x.Next.Value;
-                        if (m_ != null)
+                        var next = x.Next.Value;
+                        if (next != null)
                         {
                             // A hit counts within 0.1 units (compared as squared distance 0.01),
                             // and a missile never hits its own owner.
-                            var p_ = pc.FirstOrDefault(p => m_.SqDistTo(p.Value) < C.SUN_RADIUS_SQ && !(m_.Owner == p.Value.ID));
-                            if (p_ != null)
+                            var hit = pc.FirstOrDefault(p => next.SqDistTo(p.Value) < C.SUN_RADIUS_SQ && !(next.Owner == p.Value.ID));
+                            if (hit != null)
                             {
-                                var target = p_.Value;
+                                var target = hit.Value;
 
                                 if (target.HitBy == null) target.HitBy = new List<int>();
                                 // HitBy guards against charging the same missile twice when the
                                 // same prediction is walked again on a later call.
-                                if (!target.HitBy.Contains(m_.ID))
+                                if (!target.HitBy.Contains(next.ID))
                                 {
-                                    target.HitBy.Add(m_.ID);
+                                    target.HitBy.Add(next.ID);
                                     // A hit moves 50 energy from target to shooter, so both
                                     // players' later predicted states are stale and their tails
                                     // are cut back to the current node.
                                     target.Energy -= C.MISSILE_DAMAGE;
-                                    var p__ = pc.FirstOrDefault(q => q.Value != null && q.Value.ID == m_.Owner);
-                                    if (p__ != null)
+                                    var shooter = pc.FirstOrDefault(q => q.Value != null && q.Value.ID == next.Owner);
+                                    if (shooter != null)
                                     {
-                                        p__.Value.Energy += C.MISSILE_DAMAGE;
+                                        shooter.Value.Energy += C.MISSILE_DAMAGE;
 
-                                        while (p__.Next != null)
-                                            p__.List.RemoveLast();
+                                        while (shooter.Next != null)
+                                            shooter.List.RemoveLast();
                                     }
-                                    while (p_.Next != null)
-                                        p_.List.RemoveLast();
+                                    while (hit.Next != null)
+                                        hit.List.RemoveLast();
                                 }
                                 // The missile's future beyond the hit point is dropped and its
                                 // next node is set to null, so the missile ends at the hit.
@@ -207,13 +207,13 @@ namespace telvolia
             }
         }
 
-        private PredictiveGameState alea = new PredictiveGameState();
+        private PredictiveGameState prediction = new PredictiveGameState();
 
         public GameState.Decision PaxilonHydrochlorate(GameState gamestate)
         {
             DateTime t1 = DateTime.Now;
 
-            alea.Tick(gamestate);
+            prediction.Tick(gamestate);
 
             if (gamestate == null)
                 return GameState.Decision.None;
@@ -222,26 +222,26 @@ namespace telvolia
             // calls carry on from the longer tracks.
             while (DateTime.Now.Subtract(t1).TotalMilliseconds < 23)
             {
-                alea.Predict();
+                prediction.Predict();
             }
 
-            var p_ = new Player(gamestate.You);
+            var self = new Player(gamestate.You);
 
             // Works from our position after this tick's move; if that move fails, no shot is
             // tried.
-            if (p_.DoMove(false))
+            if (self.DoMove(false))
             {
-                var m = p_.Decide(GameState.Decision.M);
-                var others = alea.All.Keys.Where(p => p != gamestate.YouID).Select(p => alea.All[p].First).ToArray();
+                var m = self.Decide(GameState.Decision.M);
+                var others = prediction.All.Keys.Where(p => p != gamestate.YouID).Select(p => prediction.All[p].First).ToArray();
                 var ml = new List<Missile>();
                 var mr = new List<Missile>();
 
                 // p1 and p2 turn left and right one unit per tick, and at every tick a missile is
                 // launched from each, so a shot landing from any point of a sustained turn is
                 // credited to the first L or R.
-                Player p1 = new Player(p_), p2 = new Player(p_);
+                Player p1 = new Player(self), p2 = new Player(self);
 
-                for (int time = 0; time < alea.PredictionSteps; time++)
+                for (int time = 0; time < prediction.PredictionSteps; time++)
                 {
                     p1.DoMove(true); p1.Rotate(-1, 1);
                     p2.DoMove(true); p2.Rotate(1, 1);
@@ -270,23 +270,23 @@ namespace telvolia
 
                     // Iterates backwards so missiles whose move fails can be removed without
                     // skipping the next entry.
-                    for (int I = ml.Count - 1; I >= 0; I--)
-                        if (ml[I].DoMove())
+                    for (int i = ml.Count - 1; i >= 0; i--)
+                        if (ml[i].DoMove())
                         {
-                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(ml[I]) < C.SUN_RADIUS_SQ))
+                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(ml[i]) < C.SUN_RADIUS_SQ))
                                 return GameState.Decision.L;
                         }
                         else
-                            ml.RemoveAt(I);
+                            ml.RemoveAt(i);
 
-                    for (int I = mr.Count - 1; I >= 0; I--)
-                        if (mr[I].DoMove())
+                    for (int i = mr.Count - 1; i >= 0; i--)
+                        if (mr[i].DoMove())
                         {
-                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(mr[I]) < C.SUN_RADIUS_SQ))
+                            if (others.Any(p => p.Value != null && p.Value.SqDistTo(mr[i]) < C.SUN_RADIUS_SQ))
                                 return GameState.Decision.R;
                         }
                         else
-                            mr.RemoveAt(I);
+                            mr.RemoveAt(i);
                 }
 
             }

@@ -68,7 +68,7 @@ namespace telvolia
                     var deadm = deadMissiles.ToArray();
                     var deadp = deadPlayers.ToArray();
                     var solution = open.Dequeue();
-                    var btx = solution.First;
+                    var planNode = solution.First;
                     for (var i = 0; i < state.PredictionSteps; i++)
                     {
                         var m = missiles.First;
@@ -84,8 +84,8 @@ namespace telvolia
                                 // × 1.0001 × 0.6 ≈ 30, and near the last step it falls toward
                                 // zero. As in the other bots it is cut to whole energy, so a hit in
                                 // the last ten steps adds nothing.
-                                var chanse = C.MISSILE_DAMAGE * (1.0001 - (double)i / state.PredictionSteps) * 0.6;
-                                player.Energy += (int)chanse;
+                                var reward = C.MISSILE_DAMAGE * (1.0001 - (double)i / state.PredictionSteps) * 0.6;
+                                player.Energy += (int)reward;
                                 var next = m.Next;
                                 // Takes the next node before removing this one, since removal
                                 // detaches the node from the list.
@@ -97,11 +97,11 @@ namespace telvolia
                                 m = m.Next;
                             }
                         }
-                        if (btx != null)
+                        if (planNode != null)
                         {
-                            var bul = player.Decide(btx.Value, true); 
-                            if (bul != null) missiles.AddLast(bul);
-                            btx = btx.Next;
+                            var bullet = player.Decide(planNode.Value, true); 
+                            if (bullet != null) missiles.AddLast(bullet);
+                            planNode = planNode.Next;
                         }
                         // The replay of a candidate ends early once the player can no longer move.
                         if (!player.DoMove(true)) break;

@@ -31,16 +31,16 @@ namespace telvolia
 			enq(new[] { GameState.Decision.A, GameState.Decision.A }, GameState.Decision.M);
 
 			var lline = new LinkedList<GameState.Decision>();
-			var rline = new LinkedList<GameState.Decision>();
 			var aline = new LinkedList<GameState.Decision>();
+			var rline = new LinkedList<GameState.Decision>();
 			for (int t = 1; t < 23; t++)
 			{
 				lline.AddLast(GameState.Decision.L);
-				rline.AddLast(GameState.Decision.A);
-				aline.AddLast(GameState.Decision.R);
+				aline.AddLast(GameState.Decision.A);
+				rline.AddLast(GameState.Decision.R);
 				enq(lline, GameState.Decision.M);
-				enq(rline, GameState.Decision.M);
 				enq(aline, GameState.Decision.M);
+				enq(rline, GameState.Decision.M);
 			}
 
 			do

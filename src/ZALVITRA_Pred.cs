@@ -22,12 +22,12 @@ namespace telvolia
         /// </summary>
         private void PredictMissile(int id)
         {
-            var m_ = MissilePredictions[id];
+            var track = MissilePredictions[id];
 
-            while (m_.Count < PRED_STEPS && m_.Last != null && m_.Last.Value != null)
+            while (track.Count < PRED_STEPS && track.Last != null && track.Last.Value != null)
             {
-                Missile missile = new Missile(m_.Last.Value);
-                m_.AddLast(missile.DoMove() ? missile : null);
+                Missile missile = new Missile(track.Last.Value);
+                track.AddLast(missile.DoMove() ? missile : null);
             }
         }
 
@@ -39,14 +39,14 @@ namespace telvolia
                     MissilePredictions.Add(m.ID, new LinkedList<Missile>(new Missile[] { m }));
                 else
                 {
-                    var m_ = MissilePredictions[m.ID];
+                    var track = MissilePredictions[m.ID];
 
                     // The old head is dropped so the previous one-tick prediction becomes the new
                     // head to compare against the observation.
-                    if (m_.Count > 0)
-                        m_.RemoveFirst();
+                    if (track.Count > 0)
+                        track.RemoveFirst();
 
-                    var f = m_.First;
+                    var f = track.First;
 
                     if (f != null)
                     {
@@ -55,8 +55,8 @@ namespace telvolia
                         // ended the track, restarts the track from the observed missile.
                         if (d > 1e-5)
                         {
-                            m_.Clear();
-                            m_.AddLast(m);
+                            track.Clear();
+                            track.AddLast(m);
                         }
                     }
                 }
@@ -70,13 +70,13 @@ namespace telvolia
 
         private void PredictPlayer(int id)
         {
-            var p_ = PlayerPredictions[id];
+            var track = PlayerPredictions[id];
 
-            while (p_.Count < PRED_STEPS && p_.Last != null && p_.Last.Value != null)
+            while (track.Count < PRED_STEPS && track.Last != null && track.Last.Value != null)
             {
-                Player player = new Player(p_.Last.Value);
+                Player player = new Player(track.Last.Value);
                 // Players are extended with DoMove(false), unlike the missiles' plain DoMove.
-                p_.AddLast(player.DoMove(false) ? player : null);
+                track.AddLast(player.DoMove(false) ? player : null);
             }
         }
 

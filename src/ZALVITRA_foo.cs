@@ -104,8 +104,8 @@ namespace telvolia
 					you_a = new Player(you);
 					you_a.HitBy = new List<int>();
 
-					var arr1 = missile_heads.ToArray();
-					var arr2 = player_heads.ToArray();
+					var missile_cursors = missile_heads.ToArray();
+					var player_cursors = player_heads.ToArray();
 					sperm = open.Dequeue();
 					var node = sperm.First;
 
@@ -123,7 +123,7 @@ namespace telvolia
 							// A missile of ours hitting a predicted opponent earns a bonus that
 							// shrinks with time; at t = 0 it is 50 × 1.0001 × 0.6 = 30 after
 							// truncation.
-							var hit = arr2.FirstOrDefault(p => ExtM.SqDistTo(p.Value, m) < 0.01);
+							var hit = player_cursors.FirstOrDefault(p => ExtM.SqDistTo(p.Value, m) < 0.01);
 							if(hit != null)
 							{
 								if(!time_to_notification.HasValue)
@@ -155,9 +155,9 @@ namespace telvolia
 							break;
 						}
 
-						for(int j = 0; j < arr1.Length; j++)
+						for(int j = 0; j < missile_cursors.Length; j++)
 						{ 
-							var elem = arr1[j];
+							var elem = missile_cursors[j];
 							if(elem != null && elem.Value != null)
 							{
 								var m = elem.Value;
@@ -166,19 +166,19 @@ namespace telvolia
 								if(ExtM.SqDistTo(m, you_a) < 0.01)
 								{
 									you_a.Energy -= C.MISSILE_DAMAGE;
-									arr1[j] = null;
+									missile_cursors[j] = null;
 								}
 								else
 								{
-									arr1[j] = elem.Next;
+									missile_cursors[j] = elem.Next;
 								}
 							}
 						}
-						for(int j = 0; j < arr2.Length; j++)
+						for(int j = 0; j < player_cursors.Length; j++)
 						{
-							var elem = arr2[j];
+							var elem = player_cursors[j];
 							if(elem.Value != null)
-								arr2[j] = elem.Next;
+								player_cursors[j] = elem.Next;
 						}
 					}
 

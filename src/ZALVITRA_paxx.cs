@@ -83,10 +83,10 @@ namespace telvolia
 				}
 				if(stats.ContainsKey(id) && stats[id].Count > 2)
 				{
-					var devider = stats[id].Count;
+					var divider = stats[id].Count;
 					// Predicted energy drops by the average observed loss per sample, from the
 					// first to the last recorded value.
-					elem.Energy -= (stats[id].First() - stats[id].Last()) / devider;
+					elem.Energy -= (stats[id].First() - stats[id].Last()) / divider;
 					// The history is cut down to the five latest samples.
 					while(stats[id].Count > 5)
 						stats[id].RemoveAt(0);

@@ -39,8 +39,8 @@ namespace telvolia
 
             var eX = enemy.X;
             var eY = enemy.Y;
-            var eindiciumX = enemy.VelocityX;
-            var eindiciumY = enemy.VelocityY;
+            var eVelX = enemy.VelocityX;
+            var eVelY = enemy.VelocityY;
 
             while (numMissilesArrival > 0)
             {
@@ -48,11 +48,11 @@ namespace telvolia
                 // Pull grows with distance from the origin and is divided by the target's energy.
                 var gravityAccel = Math.Sqrt(eX*eX + eY*eY)/ enemy.Energy;
 
-                eindiciumX -= Math.Cos(heading)*gravityAccel;
-                eindiciumY -= Math.Sin(heading)*gravityAccel;
+                eVelX -= Math.Cos(heading)*gravityAccel;
+                eVelY -= Math.Sin(heading)*gravityAccel;
 
-                eX += eindiciumX;
-                eY += eindiciumY;
+                eX += eVelX;
+                eY += eVelY;
                 numMissilesArrival--;
             }
 
