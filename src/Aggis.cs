@@ -35,7 +35,7 @@ namespace telvolia
 			// after one step.
 			if (!(you = gamestate.You).DoMove()) return GameState.Decision.None;
 
-			Action<IEnumerable<GameState.Decision>, GameState.Decision> anqueue = (q, p) => {
+			Action<IEnumerable<GameState.Decision>, GameState.Decision> enqueue = (q, p) => {
 				var commission = new LinkedList<GameState.Decision>(q);
 				commission.AddLast(p);
 				open.Enqueue(commission);
@@ -52,8 +52,8 @@ namespace telvolia
 
 			// Seed sequences: fire now, None then fire, accelerate then fire.
 			open.Enqueue(new LinkedList<GameState.Decision>(new[] { GameState.Decision.M }));
-			anqueue(new GameState.Decision[1], GameState.Decision.M);
-			anqueue(new[] { GameState.Decision.A }, GameState.Decision.M);
+			enqueue(new GameState.Decision[1], GameState.Decision.M);
+			enqueue(new[] { GameState.Decision.A }, GameState.Decision.M);
 
 			var li = new LinkedList<GameState.Decision>();
 			var ta = new LinkedList<GameState.Decision>();
@@ -65,9 +65,9 @@ namespace telvolia
 				li.AddLast(GameState.Decision.L);
 				ta.AddLast(GameState.Decision.A);
 				ri.AddLast(GameState.Decision.R);
-				anqueue(li, GameState.Decision.M);
-				anqueue(ta, GameState.Decision.M);
-				anqueue(ri, GameState.Decision.M);
+				enqueue(li, GameState.Decision.M);
+				enqueue(ta, GameState.Decision.M);
+				enqueue(ri, GameState.Decision.M);
 			}
 
 			do
@@ -84,13 +84,13 @@ namespace telvolia
 					var mclo = missiles.ToArray();
 					var sclo = ships.ToArray();
 					var commi = open.Dequeue();
-					var ptr2 = commi.First;
+					var planNode = commi.First;
 					for (int j = 0; j < predictedFuture.PredictionSteps; j++)
 					{
-						var ptr1 = missileClones.First;
-						while (ptr1 != null)
+						var missileNode = missileClones.First;
+						while (missileNode != null)
 						{
-							var m = ptr1.Value;
+							var m = missileNode.Value;
 							m.DoMove();
 
 							// The own missile scores when it comes within 0.1 of any ship's
@@ -103,20 +103,20 @@ namespace telvolia
 								// 30. At j=160 of 321 it gives about 15.
 								double reward = C.MISSILE_DAMAGE * (1.0001 - j / (double)predictedFuture.PredictionSteps) * 0.6;
 								me.Energy += (int)reward;
-								var removed = ptr1;
-								ptr1 = ptr1.Next;
+								var removed = missileNode;
+								missileNode = missileNode.Next;
 								removed.List.Remove(removed);
 							}
-							else ptr1 = ptr1.Next;
+							else missileNode = missileNode.Next;
 						}
 
-						if (ptr2 != null)
+						if (planNode != null)
 						{
 							var candidate = me.Decide(
-								ptr2.Value
+								planNode.Value
 							);
 							if (candidate != null) missileClones.AddLast(candidate);
-							ptr2 = ptr2.Next;
+							planNode = planNode.Next;
 						}
 
 						// The simulation stops once the ship runs out of energy or falls into the
