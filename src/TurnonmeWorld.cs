@@ -11,7 +11,6 @@ namespace telvolia
  
         private StreamReader rdr;
         private StreamWriter sw;
-        private bool _tcp;
         private GameState State { get; set; }
 
         /// <summary>
@@ -20,7 +19,6 @@ namespace telvolia
         /// </summary>
         public TurnonmeWorld(int maxTimesteps, bool tcp, string Name="guru meditation")
         {
-            _tcp = tcp;
             TcpClient client = null;
             while (true)
                 try
